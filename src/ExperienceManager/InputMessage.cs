@@ -1,0 +1,7 @@
+namespace ExperienceManager
+{
+    internal class InputMessage : Message
+    {
+        public InputMessage(string msg) : base(msg) { }
+    }
+}
