@@ -24,6 +24,7 @@ namespace ExperienceManager
         public ExperienceManager(PlotGraph.Graph plotGraph, Medium.Database database)
         {
             instance = this;
+            committed = null;
             state = State.none;
 
             this.plotGraph = plotGraph;

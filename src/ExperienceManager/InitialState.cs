@@ -8,7 +8,7 @@ namespace ExperienceManager
 {
     public class InitialState
     {
-        string path = "\\initial.txt";
+        string path = "/initial.txt";
         public InitialState()
         {
             var folder = new FileInfo(new Uri(Assembly.GetEntryAssembly().GetName().CodeBase).AbsolutePath).Directory.FullName.Replace("%20", " ");

@@ -82,7 +82,7 @@ namespace ExperienceManager
 
         private static void UnhandledExceptionTrapper(object sender, UnhandledExceptionEventArgs e)
         {
-            if(e.ExceptionObject is PlotGraph.PlotGraphException)
+            if(e.ExceptionObject is PlotgraphException)
             {
                 Console.WriteLine((e.ExceptionObject as Exception).Message);
             }
