@@ -33,8 +33,8 @@ namespace Medium
         public Sequence Get(string input, List<string> players)
         {
             if (!input.Contains("(")) return null;
-            string choice = input.Substring(input.IndexOf(' ') + 1);
-            string action = players.FirstOrDefault(z => Choice(z).Replace("'", string.Empty) == choice.Replace("'", string.Empty));
+            string choice = input.Substring(input.IndexOf(' ') + 1), unquoted = choice.Replace("'", string.Empty);
+            string action = players.FirstOrDefault(z => Choice(z).Replace("'", string.Empty) == unquoted);
             return action != null ? Get(action) : new Sequence(input, new[] { choice }, 0);
         }
 
