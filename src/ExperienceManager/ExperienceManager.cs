@@ -129,7 +129,7 @@ namespace ExperienceManager
 
         public static bool GetPermission(bool player, SequenceProcessor sp)
         {
-            if (committed!=null && (!player && !GetPermission(sp) || player && instance.ToString().Contains(instance.player) && !GetPermission(sp)))
+            if (committed!=null && (!player && !GetPermission(sp) || player && sp.ToString().Contains(instance.player) && !GetPermission(sp)))
             {
                 return false;
             }
@@ -199,11 +199,11 @@ namespace ExperienceManager
                         continue;
                     }
                     Console.WriteLine("@###" + NPCAction + plotGraph.GetPriority(NPCAction));
-                    Medium.Sequence action_set = new Medium.Sequence(database.Get(NPCAction));
+                    Medium.Sequence action_set = database.Get(NPCAction);
                     if (action_set == null)
                         continue;
 
-                    currentNPCProcessors.Add(new SequenceProcessor(core, action_set, OnCommitted, OnCompleted));
+                    currentNPCProcessors.Add(new SequenceProcessor(core, new Medium.Sequence(action_set), OnCommitted, OnCompleted));
                 }
                 
             }

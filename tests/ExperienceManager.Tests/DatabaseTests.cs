@@ -22,6 +22,16 @@ namespace ExperienceManager.Tests
         }
 
         [Fact]
+        public void AnEngineActionMayTakeNoArguments()
+        {
+            var sequencer = new Sequencer();
+            sequencer.Add(new Operator { name = "clap", actions = new List<Action> { new Action("Clap", new List<int>(), true) } });
+
+            Assert.Equal(new[] { "Clap()" }, sequencer.Fetch("clap(Bob)", out int primary));
+            Assert.Equal(0, primary);
+        }
+
+        [Fact]
         public void AnInputChoosesAnAvailablePlayerActionOrGoesBackToTheEngine()
         {
             var players = new List<string> { "take(Player, Sword)", "sit(Player, 'Home.Chair')" };

@@ -73,6 +73,35 @@ namespace ExperienceManager.Tests
         }
 
         [Fact]
+        public void ThePlayerCommitsNoActionWhileAnNPCSequenceIsCommitted()
+        {
+            using (var engine = new Engine(holding: "Sit"))
+            {
+                engine.WaitFor("start Game");
+                engine.Send("input go(Home.Door)");
+                engine.WaitFor("start Sit(Bob,'Home.Chair')");
+                engine.Send("input take(Sword)");
+                int walk = engine.WaitFor("start WalkTo(Player,Sword)");
+                engine.Send("succeeded Sit(Bob,'Home.Chair')");
+                int face = engine.WaitFor("start Face(Alice,Player)", walk);
+                Assert.DoesNotContain("start Pickup(Player,Sword)", engine.Lines.Take(face));
+            }
+        }
+
+        [Fact]
+        public void AnNPCActionThatNoOperatorBindsIsSkipped()
+        {
+            string actions = Path.GetTempFileName();
+            File.WriteAllText(actions, "take(Player, Sword)\ndance(Bob)\nwave(Alice, Player)\ndraw(Player, Sword)\nkneel(Bob, Player)\n");
+            using (var engine = new Engine(actions: actions))
+            {
+                engine.WaitFor("start Game");
+                engine.Send("input go(Home.Door)");
+                engine.WaitFor("start Wave(Alice)");
+            }
+        }
+
+        [Fact]
         public void ReportsAMissingOrMalformedPlotFile()
         {
             using (var engine = new Engine("missing.csv"))
@@ -87,22 +116,25 @@ namespace ExperienceManager.Tests
             }
         }
 
-        /// <summary>Runs the program and answers each "start X" with "started X", then "succeeded X", or "failed X" for the failing action names</summary>
+        /// <summary>Runs the program and answers each "start X" with "started X", then "succeeded X", or "failed X" for the failing action names;
+        /// the held action name gets only "started X"</summary>
         sealed class Engine : IDisposable
         {
             internal readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             readonly Process process;
             readonly StreamWriter input;
+            readonly string holding;
             readonly string[] failing;
             readonly List<string> lines = new List<string>();
 
-            internal Engine(string plot = null, params string[] failing)
+            internal Engine(string plot = null, string actions = null, string holding = null, params string[] failing)
             {
+                this.holding = holding;
                 this.failing = failing;
                 string bin = AppDomain.CurrentDomain.BaseDirectory, example = Path.Combine(bin, "random");
                 process = Process.Start(new ProcessStartInfo("mono", string.Join(" ", new[] {
                     Path.Combine(bin, "ExperienceManager.exe"), plot ?? Path.Combine(example, "random_temporal.csv"),
-                    Path.Combine(example, "random_actions.txt"), Path.Combine(example, "random_positions.csv") }.Select(z => "\"" + z + "\"")))
+                    actions ?? Path.Combine(example, "random_actions.txt"), Path.Combine(example, "random_positions.csv") }.Select(z => "\"" + z + "\"")))
                 {
                     WorkingDirectory = folder, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
                 });
@@ -144,7 +176,7 @@ namespace ExperienceManager.Tests
                         {
                             string action = line.Substring("start ".Length);
                             Send("started " + action);
-                            Send((failing.Contains(action.Split('(')[0]) ? "failed " : "succeeded ") + action);
+                            if (action.Split('(')[0] != holding) Send((failing.Contains(action.Split('(')[0]) ? "failed " : "succeeded ") + action);
                         }
                         lock (lines)
                         {

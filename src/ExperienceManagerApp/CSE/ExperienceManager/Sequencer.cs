@@ -49,7 +49,7 @@ namespace ExperienceManager
             return op.actions.Select(action => 
             string.Format("{0}({1})",
             action.name,
-            action.args.Select(arg => args[arg]).Aggregate((i, j) => string.Format("{0},{1}", i, j)))
+            string.Join(",", action.args.Select(arg => args[arg])))
             );
         }
     }
