@@ -174,9 +174,9 @@ namespace ExperienceManager.Tests
                     {
                         if (line.StartsWith("start "))
                         {
-                            string action = line.Substring("start ".Length);
+                            string action = line.Substring("start ".Length), name = action.Split('(')[0];
                             Send("started " + action);
-                            if (action.Split('(')[0] != holding) Send((failing.Contains(action.Split('(')[0]) ? "failed " : "succeeded ") + action);
+                            if (name != holding) Send((failing.Contains(name) ? "failed " : "succeeded ") + action);
                         }
                         lock (lines)
                         {
