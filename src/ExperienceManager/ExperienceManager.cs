@@ -77,7 +77,7 @@ namespace ExperienceManager
                 {
                     List<string> actions = plotGraph.Actions();
                     List<string> players = PlayerActions(actions);
-                    Medium.Sequence action_set = database.Get(action.ToString(), players.ToList());
+                    Medium.Sequence action_set = database.Get(action, players);
                     if (action_set == null)
                         return;
 
@@ -156,7 +156,7 @@ namespace ExperienceManager
             List<string> npcActions = NPCActions(playerActions);
             foreach (var NPCAction in npcActions)
             {
-                string log = "@next NPC action: " + NPCAction + "' with priority " + plotGraph.GetPriority(NPCAction.ToString());
+                string log = "@next NPC action: " + NPCAction + "' with priority " + plotGraph.GetPriority(NPCAction);
                 Console.WriteLine(log); PlotGraph.Logger.WritePlot(log);
             }
 

@@ -15,7 +15,7 @@ namespace ExperienceManager
 
         private Sequencer Parse(JSONNode node, out string player)
         {
-            player = (string)node.AsObject["player"];
+            player = node.AsObject["player"];
 
             Sequencer seq = new Sequencer();
             foreach (JSONNode o in node.AsObject["bindings"].AsArray)

@@ -6,17 +6,17 @@ namespace ExperienceManager
         public Processor(ProcessCore core)
         {
             this.core = core;
-            core.OnNewMessage += new ProcessCore.OnReceive(Process);
+            core.OnNewMessage += Process;
         }
 
         protected abstract void Process(Message message);
 
         protected virtual void Completed(){
-            core.OnNewMessage -= new ProcessCore.OnReceive(Process);
+            core.OnNewMessage -= Process;
         }
 
         protected virtual void Failed() {
-            core.OnNewMessage -= new ProcessCore.OnReceive(Process);
+            core.OnNewMessage -= Process;
         }
 
         public void Interrupt()

@@ -18,7 +18,7 @@ namespace ExperienceManager
 
         static void Main(string[] args)
         {
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionTrapper);
+            AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionTrapper;
 
             if (args.Length > 0) plotpath = args[0];
             if (args.Length > 1) mappath = args[1];
