@@ -76,8 +76,8 @@ namespace ExperienceManager
                 if((currentPlayerProcessor == null || currentPlayerProcessor.state!=SequenceProcessor.ProcessorState.Running) && waitingNPC.Where(z=>z.ToString().Contains(player)).Count()==0)
                 {
                     List<string> actions = plotGraph.Actions();
-                    List<string> players = PlayerActions(actions);
-                    Medium.Sequence action_set = database.Get(action, players);
+                    List<string> playerActions = PlayerActions(actions);
+                    Medium.Sequence action_set = database.Get(action, playerActions);
                     if (action_set == null)
                         return;
 
@@ -146,14 +146,14 @@ namespace ExperienceManager
 
             UpdateState(sp.ToString(), player);
 
-            List<string> playerActions = plotGraph.Actions();
-            var playerRunActions = database.Update(PlayerActions(playerActions));
+            List<string> actions = plotGraph.Actions();
+            var playerRunActions = database.Update(PlayerActions(actions));
             playerRunActions.ForEach(z => { //run player actions;
                 Console.WriteLine("start " + z);
                 PlotGraph.Logger.WritePlot("start " + z);
             });
 
-            List<string> npcActions = NPCActions(playerActions);
+            List<string> npcActions = NPCActions(actions);
             foreach (var NPCAction in npcActions)
             {
                 string log = "@next NPC action: " + NPCAction + "' with priority " + plotGraph.GetPriority(NPCAction);

@@ -9,9 +9,9 @@ namespace ExperienceManager
     { 
         public static IEnumerable<T> Select<T,X>(this JSONNode array, Func<X,T> func) where X : JSONNode
         {
-            foreach (X index in array.AsArray)
+            foreach (X node in array.AsArray)
             {
-                yield return func(index);
+                yield return func(node);
             }
         }
         public static IEnumerable<T> Select<T>(this JSONNode array, Func<JSONObject, T> func)

@@ -7,19 +7,19 @@ namespace ExperienceManager
 {
     public class Sequencer
     {
-        List<Operator> sequences;
+        List<Operator> operators;
         public Sequencer()
         {
-            this.sequences = new List<Operator>();
+            this.operators = new List<Operator>();
         }
-        internal void Add(Operator step)
+        internal void Add(Operator op)
         {
-            sequences.Add(step);
+            operators.Add(op);
         }
 
-        internal bool? IsPrimaryAction(string step, string action)
+        internal bool? IsPrimaryAction(string name, string action)
         {
-            return sequences.FirstOrDefault(z => z.name.Equals(step))?.primary.Equals(action);
+            return operators.FirstOrDefault(z => z.name.Equals(name))?.primary.Equals(action);
         }
 
         internal IEnumerable<string> Fetch(string msg, out int primary)
@@ -39,7 +39,7 @@ namespace ExperienceManager
 
         private IEnumerable<string> Fetch(string name, List<string> args, out int primary)
         {
-            var op = sequences.FirstOrDefault(z => z.name.Equals(name));
+            var op = operators.FirstOrDefault(z => z.name.Equals(name));
             if (op == null)
             {
                 primary = -1;

@@ -30,18 +30,18 @@ namespace Medium
         }
 
         /// <returns>the sequence of the available player action that the input chooses, else the input passed back to the engine; null for an input that is no action</returns>
-        public Sequence Get(string input, List<string> players)
+        public Sequence Get(string input, List<string> playerActions)
         {
             if (!input.Contains("(")) return null;
             string choice = input.Substring(input.IndexOf(' ') + 1), unquoted = choice.Replace("'", string.Empty);
-            string action = players.FirstOrDefault(z => Choice(z).Replace("'", string.Empty) == unquoted);
+            string action = playerActions.FirstOrDefault(z => Choice(z).Replace("'", string.Empty) == unquoted);
             return action != null ? Get(action) : new Sequence(input, new[] { choice }, 0);
         }
 
         /// <returns>the engine actions that offer the new player actions and withdraw the gone ones</returns>
-        public List<string> Update(List<string> players)
+        public List<string> Update(List<string> playerActions)
         {
-            List<string> choices = players.Select(Choice).ToList();
+            List<string> choices = playerActions.Select(Choice).ToList();
             List<string> run = choices.Except(offered).Select(z => "EnableIcon(" + z + ")")
                 .Concat(offered.Except(choices).Select(z => "DisableIcon(" + z + ")")).ToList();
             offered = choices;
